@@ -1,0 +1,70 @@
+using UnityEngine;
+using Dordevel.Multiplayer;
+
+public class PilotController : MonoBehaviour
+{
+    ShopItemDescription m_PartInfo;
+    PlaneController m_PlaneController;
+    SpriteRenderer m_SpriteRenderer;
+    float m_Health;
+
+    public float partHealth { get; private set; }
+
+    public void InitPart(ShopItemDescription partInfo)
+    {
+        m_PartInfo = partInfo;
+        m_PlaneController = GetComponentInParent<PlaneController>();
+        m_SpriteRenderer = GetComponent<SpriteRenderer>();
+                
+        if (m_SpriteRenderer != null && m_PartInfo != null)
+        {
+            m_SpriteRenderer.sprite = m_PartInfo.pilotSprite;
+        }
+        if (m_PlaneController == null)
+        {
+            m_PlaneController = transform.parent.GetComponentInParent<PlaneController>();
+        }
+        m_Health = m_PlaneController.health;
+        SetPartHealth(1.0f);
+    }
+
+    /// <summary>
+    /// Any hit from another team kills the plane outright, whatever the damage. Hits on an already
+    /// dead plane, or from the same team, return false.
+    /// </summary>
+    public bool Hit(int teamId, string owner, float damage, Vector3 point, bool isExtraWeapon = false)
+    {
+        if (m_PlaneController != null && teamId != m_PlaneController.teamId && !m_PlaneController.isDead)
+        {
+            m_PlaneController.SetHealth(0);
+
+            SetPartHealth(partHealth - damage);
+
+            MatchStat.instance.ReportKill(owner, teamId, m_PlaneController);
+            
+            // Only the shooter's own client grants rewards. Offline mode gives more experience and
+            // fewer coins, and also posts a kill message.
+            if (WANetworkManager.instance.userId == owner)
+            {
+                if (!GameControllerChooser.instance.isOfflineMode)
+                {
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, 10);
+                    PlayerInfo.Add(PlayerInfo.Param.Coins, 25);
+                }
+                else
+                {
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, 70);
+                    PlayerInfo.Add(PlayerInfo.Param.Coins, 15);
+                    MessageBus.Send(MessageBus.Params.kill, isExtraWeapon);
+                }
+            }
+            return true;
+        }
+        return false;
+    }
+
+    public void SetPartHealth(float val)
+    {
+        partHealth = val;
+    }
+}
