@@ -65,7 +65,7 @@ public abstract class IPlaneInput : MultiplayerObject
         // excluded here so it cannot use this path.
         if (extra)
         {
-            if (planeController.planeWeapon.currentWeapon != null && planeController.planeWeapon.currentWeapon.type != Constants.WeaponType.DefaultBullet
+            if (planeController.planeWeapon.currentWeapon != null && planeController.planeWeapon.currentWeapon.type != Constants.WeaponType.MachineGun
                 && Time.time > lastShotTime[(int)planeController.planeWeapon.currentWeapon.type] + Constants.weaponDelay[(int)planeController.planeWeapon.currentWeapon.type])
             {
                 lastShotTime[(int)planeController.planeWeapon.currentWeapon.type] = Time.time;
@@ -199,7 +199,7 @@ public abstract class IPlaneInput : MultiplayerObject
             // casting to an undefined enum value.
             Constants.WeaponType weaponType = System.Enum.IsDefined(typeof(Constants.WeaponType), weaponTypeValue)
                 ? (Constants.WeaponType)weaponTypeValue
-                : Constants.WeaponType.DefaultBullet;
+                : Constants.WeaponType.MachineGun;
             int ammoCount = (int)json.GetField("wAmmo").n;
             planeController.planeWeapon.SetWeapon(weaponType, ammoCount);
         }
@@ -228,7 +228,7 @@ public abstract class IPlaneInput : MultiplayerObject
         json.AddField("cabin", Round.GetLong(planeController.cabin.partHealth));
         if (planeController.planeWeapon.currentWeapon == null)
         {
-            json.AddField("wType", (int)Constants.WeaponType.DefaultBullet);
+            json.AddField("wType", (int)Constants.WeaponType.MachineGun);
         } else    
         {
             json.AddField("wType", (int)planeController.planeWeapon.currentWeapon.type);

@@ -299,7 +299,7 @@ public class NetworkGameController : IGameController
         }
         else
         {
-            WANetworkManager.instance.Connect(permanentCall: false);
+            WANetworkManager.instance.Connect(withReset: false);
         }
     }
 
@@ -326,7 +326,7 @@ public class NetworkGameController : IGameController
         else
         {
             state = GameStates.waitToConnect;
-            WANetworkManager.instance.Connect(permanentCall: false);
+            WANetworkManager.instance.Connect(withReset: false);
         }
     }
 

@@ -110,7 +110,7 @@ namespace Dordevel.Multiplayer
 
         public void Reset() {
             // A new random userId is made on each reset, so the server sees this client as a new
-            // player.
+            // player; when already connected, auth sends the new id at once, before any room request.
             userId = Utils.GetUUID ();
 			ping = 0f;
             isMasterClient = false;
@@ -123,6 +123,7 @@ namespace Dordevel.Multiplayer
 			if (!m_SocketIOComponent){
 				m_SocketIOComponent = gameObject.AddComponent<WASocketIOComponent>();
 			}
+            if (isConnected) Auth();
         }
 		
 		// Use this for initialization
