@@ -55,6 +55,10 @@ public class NetworkSync : MultiplayerObject
                 string wins = parts.Length > 4 ? parts[4] : "0/0";
                 GameScreenController.instance.enemyInfo.SetUserData(nick, rating, wins);
             }
+            // A plane created before its nickname arrived takes it now, as Init would have.
+            PlaneController plane = GameControllerChooser.instance.gameController.GetPlaneOf(parts[0]);
+            if (plane != null && plane.planeInput != null)
+                plane.planeInput.nickname = nick;
             MatchStat.instance.SetList();
             break;
         }

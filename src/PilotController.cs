@@ -36,11 +36,10 @@ public class PilotController : MonoBehaviour
     {
         if (m_PlaneController != null && teamId != m_PlaneController.teamId && !m_PlaneController.isDead)
         {
-            m_PlaneController.SetHealth(0);
+            // SetHealth reports the kill with its attacker.
+            m_PlaneController.SetHealth(0, teamId, owner);
 
             SetPartHealth(partHealth - damage);
-
-            MatchStat.instance.ReportKill(owner, teamId, m_PlaneController);
             
             // Only the shooter's own client grants rewards. Offline mode gives more experience and
             // fewer coins, and also posts a kill message.

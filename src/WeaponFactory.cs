@@ -126,18 +126,14 @@ public class WeaponFactory : MonoBehaviour
 		});
 	}
 
-	/// <summary>
-	/// Searches the plain rockets pool for an idle object, and only an exhausted search falls back
-	/// to creating an auto-rocket.
-	/// </summary>
 	public void ShotAutoRocket(Vector3 from, Vector3 direction, Transform target, int teamId, string owner)
 	{
     	SoundManager.Play("rocket", false, true);
-		for (int i = 0; i < rockets.Count; i++)
+		for (int i = 0; i < autoRockets.Count; i++)
 		{
-			if (!rockets[i].isBusy)
+			if (!autoRockets[i].isBusy)
 			{
-				rockets[i].Shot(from, direction, target, teamId, owner);
+				autoRockets[i].Shot(from, direction, target, teamId, owner);
 				return;
 			}
 		}
@@ -163,7 +159,7 @@ public class WeaponFactory : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Releases every busy bullet, laser and rocket; the autoRockets pool is not walked here.
+	/// Releases every busy bullet, laser, rocket and auto-rocket.
 	/// </summary>
 	public void Clear()
 	{
@@ -176,5 +172,8 @@ public class WeaponFactory : MonoBehaviour
 		for (int i = 0; i < rockets.Count; i++)
 			if (rockets[i].isBusy)
 				rockets[i].UnlockBullet();
+		for (int i = 0; i < autoRockets.Count; i++)
+			if (autoRockets[i].isBusy)
+				autoRockets[i].UnlockBullet();
 	}
 }

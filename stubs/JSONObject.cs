@@ -103,6 +103,14 @@ public class JSONObject
             list[i] = obj;
             return;
         }
+        // An array becomes an object whose items are keyed by their index, so they stay in list.
+        if (type == Type.ARRAY)
+        {
+            for (int k = 0; k < list.Count; k++)
+            {
+                keys.Add(k.ToString(CultureInfo.InvariantCulture));
+            }
+        }
         type = Type.OBJECT;
         keys.Add(name);
         list.Add(obj);
