@@ -359,13 +359,14 @@ public class GameScene
         menuScreen = menuObject.AddComponent<MenuScreenController>();
         menuScreen.coins = UiText(menuObject, "Coins", TextAnchor.MiddleLeft);
         menuScreen.level = UiText(menuObject, "Level", TextAnchor.MiddleLeft);
+        menuScreen.missions = UiText(menuObject, "Missions", TextAnchor.UpperLeft);
         FollowText coinIcon = UiImage(menuObject, "CoinIcon", 30, 30).gameObject.AddComponent<FollowText>();
         coinIcon.side = FollowText.Side.Right;
         SetPrivate(coinIcon, "text", menuScreen.coins);
         UiImage(menuObject, "Clouds", 500, 200).gameObject.AddComponent<CloudScrollerPreview>();
         UiImage(menuObject, "Loader", 50, 50).gameObject.AddComponent<LoaderView>();
         UiImage(menuObject, "Shade", 1280, 720).gameObject.AddComponent<FadeIn>();
-        UiImage(menuObject, "Fader", 1280, 720).gameObject.AddComponent<Fader>();
+        menuScreen.fader = UiImage(menuObject, "Fader", 1280, 720).gameObject.AddComponent<Fader>();
 
         // Game screen
         GameObject gameObj = Ui(canvas, "GameScreen", 1280, 720);

@@ -5,6 +5,8 @@ public class MenuScreenController : IScreenController
 {
     public Text coins;
     public Text level;
+    public Text missions;
+    public Fader fader;
 
     // Kept from Awake, because FindObjectOfType does not see the screen while it is hidden.
     private static MenuScreenController m_Instance = null;
@@ -34,6 +36,7 @@ public class MenuScreenController : IScreenController
     public override void Show()
     {
         base.Show();
+        fader.Fade(Color.black, Color.clear, 0.5f);
         Refresh();
     }
 
@@ -75,5 +78,10 @@ public class MenuScreenController : IScreenController
         coins.text = ((int)PlayerInfo.Get(PlayerInfo.Param.Coins)).ToString();
         PlayerLevels.LevelInfo info = PlayerLevels.GetLevel((long)PlayerInfo.Get(PlayerInfo.Param.Experience));
         level.text = string.Format(Localizator.s("menu_level"), info.level, info.title);
+        // The current missions, kept across restarts, with their targets.
+        string text = string.Empty;
+        foreach (Missions.MissionInfo mission in Missions.GetCurrent())
+            text += string.Format(Localizator.s(mission.title), (int)mission.GetValue()) + "\n";
+        missions.text = text.TrimEnd();
     }
 }
