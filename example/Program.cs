@@ -24,6 +24,8 @@ public static class Program
 
         PlayerLoop.realTime = true;
         GameScene scene = GameScene.Build(server);
+        // The scene's Start messages run before the player's first input, as in Unity.
+        PlayerLoop.Frame();
 
         var lines = new BlockingCollection<string>();
         var reader = new Thread(() =>

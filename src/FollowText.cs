@@ -71,7 +71,7 @@ public class FollowText : MonoBehaviour
 				// Right edge of the rect, back half its width to the centered text's right end,
 				// then spacing. E.g. rect 200, pivot 0.5, text 80 wide: 100 - 100 + 40 + 5 = 45
 				// from the text position.
-				RT.anchoredPosition = new Vector2((textRT.rect.width) * (1f - textRT.pivot.x) + m_TextWidth / 2f + spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
+				RT.anchoredPosition = new Vector2((textRT.rect.width) * (1f - textRT.pivot.x) - textRT.rect.width / 2f + m_TextWidth / 2f + spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
 			}
 
 			if (text.alignment == TextAnchor.LowerLeft
@@ -93,7 +93,7 @@ public class FollowText : MonoBehaviour
 				|| text.alignment == TextAnchor.MiddleCenter
 				|| text.alignment == TextAnchor.UpperCenter)
 			{
-				RT.anchoredPosition = new Vector2((textRT.rect.width) * (textRT.pivot.x) - m_TextWidth / 2f - spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
+				RT.anchoredPosition = new Vector2((textRT.rect.width) * (textRT.pivot.x) - textRT.rect.width / 2f - m_TextWidth / 2f - spacing + textRT.anchoredPosition.x, RT.anchoredPosition.y);
 			}
 
 			if (text.alignment == TextAnchor.LowerLeft

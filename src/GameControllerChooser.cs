@@ -79,6 +79,7 @@ public class GameControllerChooser : MonoBehaviour
         gameController.StopGame(() =>
         {
             isOfflineMode = true;
+            m_GameController = offlineGameController;
         });
     }
 

@@ -32,7 +32,7 @@ public abstract class GameTest : IDisposable
         PlayerLoop.Run(0.1f);
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         MessageBus.OnParamChanged -= Record;
         Input.SetKey(KeyCode.Space, false);
@@ -88,33 +88,44 @@ public abstract class GameTest : IDisposable
         }
     }
 
-    protected static int FreePort()
-    {
-        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
-
     /// <summary>The room server stand-in on a free loopback port; it answers once it prints its port.</summary>
-    protected static Process StartServer(int port)
+    public sealed class RoomServer : IDisposable
     {
-        var info = new ProcessStartInfo("node", "server.js " + port)
+        public readonly int port;
+        readonly Process m_Process;
+
+        public RoomServer()
         {
-            WorkingDirectory = Path.Combine(RepoRoot, "stubs", "wa-server"),
-            RedirectStandardOutput = true,
-        };
-        Process server = Process.Start(info);
-        Assert.StartsWith("listening", server.StandardOutput.ReadLine());
-        return server;
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var info = new ProcessStartInfo("node", "server.js " + port)
+            {
+                WorkingDirectory = Path.Combine(RepoRoot, "stubs", "wa-server"),
+                RedirectStandardOutput = true,
+            };
+            m_Process = Process.Start(info);
+            Assert.StartsWith("listening", m_Process.StandardOutput.ReadLine());
+        }
+
+        public void Dispose()
+        {
+            m_Process.Kill();
+            m_Process.Dispose();
+        }
     }
 
     /// <summary>The start in a process of its own, in real time; it reads its input lines and logs to a buffer.</summary>
-    protected sealed class Client : IDisposable
+    public sealed class Client : IDisposable
     {
         readonly Process m_Process;
         readonly List<string> m_Lines = new List<string>();
+
+        public string output
+        {
+            get { lock (m_Lines) return string.Join("\n", m_Lines); }
+        }
 
         public Client(int port)
         {
@@ -148,6 +159,22 @@ public abstract class GameTest : IDisposable
                 Thread.Sleep(100);
             }
             return false;
+        }
+
+        /// <summary>The first group of the first output line that matches, waiting as WaitFor does.</summary>
+        public string WaitForMatch(string pattern, double seconds)
+        {
+            var regex = new System.Text.RegularExpressions.Regex(pattern);
+            Stopwatch clock = Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds)
+            {
+                lock (m_Lines)
+                    foreach (string line in m_Lines)
+                        if (regex.IsMatch(line))
+                            return regex.Match(line).Groups[1].Value;
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(pattern);
         }
 
         public void Dispose()

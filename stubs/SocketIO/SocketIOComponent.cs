@@ -114,6 +114,12 @@ namespace SocketIO
             });
         }
 
+        // A destroyed component leaves the server, as the asset's socket closes with its object.
+        void OnDestroy()
+        {
+            Close();
+        }
+
         public void Close()
         {
             if (Socket.client != null && Forget())
