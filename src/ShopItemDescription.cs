@@ -162,7 +162,7 @@ public class ShopItemDescription : MonoBehaviour
 				break;
 		}
 
-		int bottom = 0;
+		int bottom = h;
 		for (int i = h-1; i >= 0; --i)
 		{
 			if (emptyRow (i))
@@ -172,7 +172,7 @@ public class ShopItemDescription : MonoBehaviour
 		}
 
 		int left = 0;
-		int right = 0;
+		int right = w;
 		for (int i = 0; i < w; ++i)
 		{
 			if (emptyColumn (i))
