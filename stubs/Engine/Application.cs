@@ -9,14 +9,9 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -26,7 +21,7 @@ namespace UnityEngine
         // Set by Quit; the start's loop ends when it sees it.
         public static bool isQuitRequested { get; set; }
 
-        public static string bundleIdentifier { get; set; } = "com.example.planewarriors";
+        public static string bundleIdentifier { get; } = "com.example.planewarriors";
 
         public static RuntimePlatform platform
         {
@@ -92,12 +87,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return Values().ContainsKey(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values().Clear();
-            Save();
         }
 
         public static void Save()

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: components on a GameObject,
 // the enabled flag, coroutines and Invoke. The messages (Awake, Update...) are sent by PlayerLoop.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -32,11 +31,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_GameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>()

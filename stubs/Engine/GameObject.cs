@@ -15,10 +15,6 @@ namespace UnityEngine
         // False for prefab templates (and for copies still being built): no messages, never found.
         internal bool m_InScene;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -79,18 +75,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in m_Components)
-            {
-                if (!c.m_Destroyed && type.IsInstanceOfType(c))
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         // Self first, then the children depth first; inactive objects are searched too.

@@ -6,10 +6,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
         Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
@@ -18,10 +14,7 @@ namespace UnityEngine
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306
+        LeftShift = 304
     }
 
     public static class Input
@@ -29,7 +22,6 @@ namespace UnityEngine
         static readonly object s_Lock = new object();
         static readonly HashSet<KeyCode> s_Requested = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-        static HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
         static HashSet<KeyCode> s_Released = new HashSet<KeyCode>();
 
         // Not a Unity API: the player's hands. Seen from the next frame on.
@@ -53,11 +45,6 @@ namespace UnityEngine
             return s_Down.Contains(key);
         }
 
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return s_Pressed.Contains(key);
-        }
-
         public static bool GetKeyUp(KeyCode key)
         {
             return s_Released.Contains(key);
@@ -70,12 +57,9 @@ namespace UnityEngine
             {
                 down = new HashSet<KeyCode>(s_Requested);
             }
-            HashSet<KeyCode> pressed = new HashSet<KeyCode>(down);
-            pressed.ExceptWith(s_Down);
             HashSet<KeyCode> released = new HashSet<KeyCode>(s_Down);
             released.ExceptWith(down);
             s_Down = down;
-            s_Pressed = pressed;
             s_Released = released;
         }
 
@@ -86,7 +70,6 @@ namespace UnityEngine
                 s_Requested.Clear();
             }
             s_Down = new HashSet<KeyCode>();
-            s_Pressed = new HashSet<KeyCode>();
             s_Released = new HashSet<KeyCode>();
         }
     }

@@ -8,18 +8,10 @@ namespace UnityEngine
     public sealed class Rigidbody2D : Component
     {
         [SerializeField] bool m_IsKinematic;
-        [SerializeField] float m_GravityScale = 1f;
 
         public bool isKinematic
         {
-            get { return m_IsKinematic; }
             set { m_IsKinematic = value; }
-        }
-
-        public float gravityScale
-        {
-            get { return m_GravityScale; }
-            set { m_GravityScale = value; }
         }
 
         public Vector2 position
@@ -41,24 +33,13 @@ namespace UnityEngine
 
         public bool isTrigger
         {
-            get { return m_IsTrigger; }
             set { m_IsTrigger = value; }
         }
 
         // Not on every Unity collider: the box's size before scaling.
         public Vector2 size
         {
-            get { return m_Size; }
             set { m_Size = value; }
-        }
-
-        public Bounds bounds
-        {
-            get
-            {
-                Rect box = Box();
-                return new Bounds(new Vector3(box.center.x, box.center.y, transform.position.z), new Vector3(box.width, box.height, 0f));
-            }
         }
 
         internal Rect Box()

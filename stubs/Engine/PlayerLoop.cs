@@ -235,19 +235,6 @@ namespace UnityEngine
             return 0;
         }
 
-        internal static Camera FirstCamera()
-        {
-            foreach (GameObject go in SceneObjects())
-            {
-                Camera cam = go.GetComponent<Camera>();
-                if ((object)cam != null && cam.m_Enabled && go.activeInHierarchy)
-                {
-                    return cam;
-                }
-            }
-            return null;
-        }
-
         static void Compact()
         {
             s_Objects.RemoveAll(go => go.m_Destroyed || !go.m_InScene);

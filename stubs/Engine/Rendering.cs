@@ -38,10 +38,6 @@ namespace UnityEngine
             m_Pixels[Index(x, y)] = color;
         }
 
-        public void Apply()
-        {
-        }
-
         int Index(int x, int y)
         {
             return Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1);
@@ -50,29 +46,20 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        Texture2D m_Texture;
         Rect m_Rect;
-        Vector2 m_Pivot;
         float m_PixelsPerUnit;
 
         Sprite()
         {
         }
 
-        // pivot is relative to rect (0..1), as in Unity.
+        // Only the size counts here (bounds are centred on the object); texture and pivot are not kept.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
             Sprite sprite = new Sprite();
-            sprite.m_Texture = texture;
             sprite.m_Rect = rect;
-            sprite.m_Pivot = pivot;
             sprite.m_PixelsPerUnit = pixelsPerUnit;
             return sprite;
-        }
-
-        public Texture2D texture
-        {
-            get { return m_Texture; }
         }
 
         public Rect rect
@@ -84,17 +71,6 @@ namespace UnityEngine
         {
             get { return m_PixelsPerUnit; }
         }
-
-        // In local units around the pivot.
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
-                Vector3 center = new Vector3((0.5f - m_Pivot.x) * size.x, (0.5f - m_Pivot.y) * size.y, 0f);
-                return new Bounds(center, size);
-            }
-        }
     }
 
     public sealed class SpriteRenderer : Component
@@ -103,11 +79,9 @@ namespace UnityEngine
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_Enabled = true;
         [SerializeField] string m_SortingLayerName = "Default";
-        [SerializeField] bool m_FlipX;
 
         public Sprite sprite
         {
-            get { return m_Sprite; }
             set { m_Sprite = value; }
         }
 
@@ -119,20 +93,12 @@ namespace UnityEngine
 
         public bool enabled
         {
-            get { return m_Enabled; }
             set { m_Enabled = value; }
         }
 
         public string sortingLayerName
         {
-            get { return m_SortingLayerName; }
             set { m_SortingLayerName = value; }
-        }
-
-        public bool flipX
-        {
-            get { return m_FlipX; }
-            set { m_FlipX = value; }
         }
 
         // Centred on the object; the sprite's size in units times |lossyScale|, zero without one.
@@ -158,7 +124,6 @@ namespace UnityEngine
 
         public bool loop
         {
-            get { return m_Loop; }
             set { m_Loop = value; }
         }
 
@@ -211,11 +176,6 @@ namespace UnityEngine
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] bool m_Orthographic = true;
 
-        public static Camera main
-        {
-            get { return PlayerLoop.FirstCamera(); }
-        }
-
         public float orthographicSize
         {
             get { return m_OrthographicSize; }
@@ -224,7 +184,6 @@ namespace UnityEngine
 
         public bool orthographic
         {
-            get { return m_Orthographic; }
             set { m_Orthographic = value; }
         }
 
@@ -243,17 +202,6 @@ namespace UnityEngine
                 ((position.y - p.y) / halfHeight + 1f) * 0.5f * Screen.height,
                 position.z - p.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            Vector3 p = transform.position;
-            float halfHeight = m_OrthographicSize;
-            float halfWidth = m_OrthographicSize * aspect;
-            return new Vector3(
-                p.x + (position.x / Screen.width * 2f - 1f) * halfWidth,
-                p.y + (position.y / Screen.height * 2f - 1f) * halfHeight,
-                p.z + position.z);
-        }
     }
 
     public sealed class AudioClip : Object
@@ -267,25 +215,16 @@ namespace UnityEngine
     {
         [SerializeField] AudioClip m_Clip;
         [SerializeField] bool m_Loop;
-        [SerializeField] float m_Volume = 1f;
         bool m_IsPlaying;
 
         public AudioClip clip
         {
-            get { return m_Clip; }
             set { m_Clip = value; }
         }
 
         public bool loop
         {
-            get { return m_Loop; }
             set { m_Loop = value; }
-        }
-
-        public float volume
-        {
-            get { return m_Volume; }
-            set { m_Volume = Mathf.Clamp01(value); }
         }
 
         public bool isPlaying

@@ -39,7 +39,6 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get { return m_LocalRotation.eulerAngles; }
             set { m_LocalRotation = Quaternion.Euler(value); }
         }
 
@@ -59,15 +58,9 @@ namespace UnityEngine
             get { return rotation * Vector3.right; }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
-
         public Transform parent
         {
             get { return m_Parent; }
-            set { SetParent(value, true); }
         }
 
         public Transform root
@@ -192,13 +185,11 @@ namespace UnityEngine
 
         public Vector2 anchorMin
         {
-            get { return m_AnchorMin; }
             set { m_AnchorMin = value; }
         }
 
         public Vector2 anchorMax
         {
-            get { return m_AnchorMax; }
             set { m_AnchorMax = value; }
         }
 

@@ -22,19 +22,10 @@ namespace UnityEngine.UI
 {
     public class Image : MonoBehaviour
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] Type m_Type;
 
         public Color color
         {
@@ -58,12 +49,6 @@ namespace UnityEngine.UI
         {
             get { return m_FillClockwise; }
             set { m_FillClockwise = value; }
-        }
-
-        public Type type
-        {
-            get { return m_Type; }
-            set { m_Type = value; }
         }
     }
 
@@ -105,7 +90,6 @@ namespace UnityEngine.UI
 
         public int fontSize
         {
-            get { return m_FontSize; }
             set { m_FontSize = value; }
         }
 

@@ -28,66 +28,37 @@ namespace UnityEngine
             m_Height = size.y;
         }
 
-        public float x { get { return m_X; } set { m_X = value; } }
-        public float y { get { return m_Y; } set { m_Y = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
-
-        public Vector2 position
-        {
-            get { return new Vector2(m_X, m_Y); }
-            set { m_X = value.x; m_Y = value.y; }
-        }
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
 
         public Vector2 size
         {
             get { return new Vector2(m_Width, m_Height); }
-            set { m_Width = value.x; m_Height = value.y; }
         }
 
         public Vector2 center
         {
             get { return new Vector2(m_X + m_Width / 2f, m_Y + m_Height / 2f); }
-            set { m_X = value.x - m_Width / 2f; m_Y = value.y - m_Height / 2f; }
-        }
-
-        public Vector2 min
-        {
-            get { return new Vector2(xMin, yMin); }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
         }
 
         public float xMin
         {
             get { return Math.Min(m_X, m_X + m_Width); }
-            set { float oldMax = xMax; m_X = value; m_Width = oldMax - m_X; }
         }
 
         public float yMin
         {
             get { return Math.Min(m_Y, m_Y + m_Height); }
-            set { float oldMax = yMax; m_Y = value; m_Height = oldMax - m_Y; }
         }
 
         public float xMax
         {
             get { return Math.Max(m_X, m_X + m_Width); }
-            set { m_Width = value - m_X; }
         }
 
         public float yMax
         {
             get { return Math.Max(m_Y, m_Y + m_Height); }
-            set { m_Height = value - m_Y; }
-        }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
 
         public bool Contains(Vector3 point)
@@ -132,23 +103,8 @@ namespace UnityEngine
             m_Extents = size * 0.5f;
         }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+        public Vector3 size { get { return m_Extents * 2f; } }
         public Vector3 min { get { return m_Center - m_Extents; } }
-        public Vector3 max { get { return m_Center + m_Extents; } }
-
-        public bool Intersects(Bounds bounds)
-        {
-            return min.x <= bounds.max.x && max.x >= bounds.min.x
-                && min.y <= bounds.max.y && max.y >= bounds.min.y
-                && min.z <= bounds.max.z && max.z >= bounds.min.z;
-        }
-
-        public override string ToString()
-        {
-            return "Center: " + m_Center + ", Extents: " + m_Extents;
-        }
     }
 
     public struct Color
@@ -166,23 +122,11 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            a = 1f;
-        }
-
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
         public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-        public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -242,30 +186,15 @@ namespace UnityEngine
             return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
         }
 
-        public static implicit operator Color(Color32 c)
-        {
-            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-        }
-
         static byte ToByte(float f)
         {
             return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-        }
-
-        public override string ToString()
-        {
-            return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
         }
     }
 
     public static class Random
     {
         static System.Random s_Random = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            s_Random = new System.Random(seed);
-        }
 
         // 0..1, both ends included.
         public static float value
@@ -306,17 +235,6 @@ namespace UnityEngine
         public static float fixedDeltaTime
         {
             get { return s_FixedDeltaTime; }
-            set { s_FixedDeltaTime = value; }
-        }
-
-        public static int frameCount
-        {
-            get { return PlayerLoop.s_FrameCount; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)PlayerLoop.s_Clock.Elapsed.TotalSeconds; }
         }
     }
 }
