@@ -21,7 +21,6 @@ public class JSONObject
 
     public float f { get { return (float)n; } }
     public int Count { get { return list.Count; } }
-    public bool IsNull { get { return type == Type.NULL; } }
     public JSONObject this[int index] { get { return list[index]; } }
 
     public JSONObject()
@@ -34,11 +33,6 @@ public class JSONObject
         {
             Read(doc.RootElement);
         }
-    }
-
-    public static JSONObject Create(string json)
-    {
-        return new JSONObject(json);
     }
 
     static JSONObject Create(JsonElement element)
