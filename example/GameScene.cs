@@ -24,7 +24,7 @@ public class GameScene
     readonly List<GameObject> roots = new List<GameObject>();
     Sprite blank;
 
-    public void Tap(string name)
+    public void Tap(string name, string argument = null)
     {
         switch (name)
         {
@@ -38,8 +38,30 @@ public class GameScene
             case "tutorial_next": tutorial.NextStep(); break;
             case "match_expand": matchStat.ToggleExpand(); break;
             case "back": menu.GoPrevScreen(); break;
+            case "equip": Equip(argument); break;
+            case "buy_coins": BuyCoins(argument); break;
             default: Debug.LogWarning("No button " + name); break;
         }
+    }
+
+    // An owned part's Equip button.
+    static void Equip(string id)
+    {
+        ShopItemDescription item = ShopItemsController.instance.GetItemById(id);
+        if (item != null && item.IsBuyed())
+            item.Equip();
+        else
+            Debug.LogWarning("No owned part " + id);
+    }
+
+    // A coin pack's button: the video pack plays the rewarded video, the others go to the store.
+    static void BuyCoins(string id)
+    {
+        Purchases.Purchase purchase = Array.Find(Purchases.list, p => p.title == id);
+        if (purchase != null && purchase.forVideo)
+            UnityAdvertisments.instance.PlayVideoAd(purchase.title, item => purchase.Success());
+        else
+            Purchaser.instance.BuyProductID(id);
     }
 
     public static GameScene Build(string server = "127.0.0.1:4567")

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// The start: builds the Game scene as Unity would load it and runs the player loop in real time. Standard input
-/// is the player's hands, a line each: tap NAME, key KEYCODE down|up, wait SECONDS, quit.
+/// is the player's hands, a line each: tap NAME [ARGUMENT], key KEYCODE down|up, wait SECONDS, quit.
 /// Settings: --server host:port (the room server, default 127.0.0.1:4567), --data DIR (where PlayerPrefs live).
 /// </summary>
 public static class Program
@@ -49,7 +49,7 @@ public static class Program
                 switch (words[0])
                 {
                     case "tap":
-                        scene.Tap(words[1]);
+                        scene.Tap(words[1], words.Length > 2 ? words[2] : null);
                         break;
                     case "key":
                         Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true), words[2] == "down");

@@ -80,6 +80,9 @@ public class MenuController : MonoBehaviour
                     aimMessage.Show(string.Format(Localizator.s("mission_completed"), Localizator.s(missionText)), 5, mi.GetSprite());
                 }
                 break;
+            case MessageBus.Params.levelUp:
+                PlayerLevels.GetLevelById((int)value - 1).AddReward();
+                break;
         }
     }
     void Update()

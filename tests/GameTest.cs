@@ -27,7 +27,8 @@ public abstract class GameTest : IDisposable
         PlayerLoop.Clear();
         PlayerLoop.realTime = false;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "pw-tests", Guid.NewGuid().ToString("N"));
-        MessageBus.OnParamChanged += Record;
+        // The game's one scene lives as long as the app: no listener of an earlier test's scene stays.
+        MessageBus.OnParamChanged = Record;
         scene = GameScene.Build(server);
         PlayerLoop.Run(0.1f);
     }

@@ -26,6 +26,8 @@ public class OnlineMatchTests
             Assert.True(a.WaitFor(". " + nickB, 5));
             Assert.True(b.WaitFor(". " + nickA, 5));
 
+            // Play starts a second after the countdown's 00:00; a player who leaves before that ends no match.
+            b.Send("wait 2");
             b.Send("quit");
             Assert.True(a.WaitFor(nickB + " left the battle", 10));
             Assert.True(a.WaitFor("[ui] Result: Victory!", 5));

@@ -24,8 +24,11 @@ public class ShopProfileMissionTests : GameTest
         ShopItemDescription body1 = Shop.GetItemById("body_01"), body2 = Shop.GetItemById("body_02");
         Assert.True(body1.IsBuyed() && body1.IsEquipped());
         Assert.False(body2.IsBuyed() || body2.IsEquipped());
+        // The start's Equip button equips only a part the player owns.
+        scene.Tap("equip", "body_02");
+        Assert.Equal("body_01", PlayerInfo.GetString(Part.Body.ToString()));
         body2.Buy();
-        body2.Equip();
+        scene.Tap("equip", "body_02");
         Assert.True(body2.IsBuyed() && body2.IsEquipped());
         Assert.False(body1.IsEquipped());
         Assert.Same(body2.sprites[0], body2.GetCroppedSprite());
@@ -101,9 +104,11 @@ public class ShopProfileMissionTests : GameTest
         Assert.Equal(10, PlayerLevels.GetNextLevel(12200).level);
         Assert.Equal(15600, PlayerLevels.GetLevelById(9).exp);
 
-        PlayerLevels.GetLevel(300).AddReward();
-        PlayerLevels.GetLevel(1500).AddReward();
+        // Reaching Cadet pays 100 coins, reaching Wingman (past Pilot) gives body_02.
+        PlayerInfo.Add(P.Experience, 300);
+        PlayerInfo.Add(P.Experience, 1200);
         Assert.Equal(100, PlayerInfo.Get(P.Coins));
+        Assert.Equal("100", scene.menuScreen.coins.text);
         Assert.True(Shop.GetItemById("body_02").IsBuyed());
     }
 
@@ -144,7 +149,7 @@ public class ShopProfileMissionTests : GameTest
     public void MissionTargetUsesTheLevelStoredWhenItBecameCurrent()
     {
         Application.persistentDataPath = Path.Combine(Application.persistentDataPath, "fresh");
-        Missions.MissionInfo kills = Missions.GetByTitle("mission_kill_offline");
+        Missions.MissionInfo kills = Missions.MissionInfo.Create("test_kills", 100, 2, 3);
         PlayerLevels.GetLevel(1500);
         kills.SetCurrent();
         Assert.Equal(2 * 4 + 3, kills.GetValue());
@@ -154,40 +159,41 @@ public class ShopProfileMissionTests : GameTest
         PlayerLevels.GetLevel(9000);
         kills.SetCurrent();
         Assert.Equal(11, kills.GetValue());
-        Assert.Equal(1 * 8 + 1, Missions.GetByTitle("mission_kill_online").GetValue());
+        Assert.Equal(1 * 8 + 1, Missions.MissionInfo.Create("test_other", 100, 1, 1).GetValue());
     }
 
     [Fact]
     public void CurrentMissionsAreToppedUpToThreeAndPayOnce()
     {
-        Assert.Same(Missions.GetMissions()[4], Missions.GetById(Missions.GetMissions()[4].id));
+        Assert.Same(Missions.GetMissions()[3], Missions.GetById(Missions.GetMissions()[3].id));
         Missions.MissionInfo[] current = Missions.GetCurrent();
+        Assert.Equal(3, current.Length);
         Assert.Equal(current, Missions.GetCurrent());
         Assert.Null(Missions.CreateNewCurrent());
+        Missions.MissionInfo fourth = Missions.GetMissions().Single(m => !m.IsCurrent());
+        Assert.False(Missions.SetCompleted(fourth.title));
         Assert.True(Missions.SetCompleted(current[0].title));
         Assert.False(Missions.SetCompleted(current[0].title));
         Assert.Equal(new[] { 100f, 100f }, new[] { PlayerInfo.Get(P.Coins), PlayerInfo.Get(P.Experience) });
-        Assert.Equal(17, Missions.GetNotCompleted().Length);
+        Assert.Equal(3, Missions.GetNotCompleted().Length);
         Assert.Contains(current[0], Missions.GetCurrentAndCompleted());
         current[0].SetViewed();
         Assert.DoesNotContain(current[0], Missions.GetCurrentAndCompleted());
 
-        // The menu refreshed on the reward and topped the current missions up again.
+        // The menu refreshed on the reward and topped the current missions up with the fourth.
+        Assert.True(fourth.IsCurrent());
         current = Missions.GetCurrent();
-        Assert.Equal(3, current.Count(m => !m.IsCompleted()));
+        Assert.Equal(3, current.Length);
 
-        // A skipped mission pays nothing and frees a slot; one that is not current cannot be completed.
+        // A skipped mission pays nothing and frees a slot; one set back from current is the one left to fill it.
         Assert.True(Missions.SetCompleted(current[0].title, true));
         Assert.Equal(100, PlayerInfo.Get(P.Coins));
-        Missions.MissionInfo added = Missions.CreateNewCurrent();
-        Assert.True(added.IsCurrent() && !current.Contains(added));
         Assert.Null(Missions.CreateNewCurrent());
-        Assert.False(Missions.SetCompleted(Missions.GetMissions().First(m => !m.IsCurrent()).title));
+        current[1].SetCurrent(false);
+        Assert.Same(current[1], Missions.CreateNewCurrent());
+        Assert.Null(Missions.CreateNewCurrent());
         Assert.Equal(1, Count(MessageBus.Params.missionComplete));
 
-        foreach (Missions.MissionInfo m in Missions.GetMissions().Where(m => !m.IsCurrent()))
-            m.SetCompleted();
-        Missions.SetCompleted(added.title, true);
         Assert.Equal(2, Missions.GetCurrent().Length);
         Assert.False(Missions.GetRandomMission().IsCompleted());
         Missions.SetCompleted(current[1].title, true);

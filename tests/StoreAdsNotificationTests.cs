@@ -17,7 +17,7 @@ public class StoreAdsNotificationTests : GameTest
     {
         float coins = PlayerInfo.Get(PlayerInfo.Param.Coins);
         Assert.True(Purchaser.instance.CanBuyProduct("planewarriors.mega_pack"));
-        Purchaser.instance.BuyProductID("planewarriors.mega_pack");
+        scene.Tap("buy_coins", "planewarriors.mega_pack");
 
         Assert.Equal(coins, PlayerInfo.Get(PlayerInfo.Param.Coins));
         Assert.True(scene.popup.gameObject.activeSelf);
@@ -34,7 +34,7 @@ public class StoreAdsNotificationTests : GameTest
         try
         {
             UnityPurchasing.testPays = true;
-            Purchaser.instance.BuyProductID("planewarriors.booster_pack");
+            scene.Tap("buy_coins", "planewarriors.booster_pack");
             Assert.Equal(coins + 20000, PlayerInfo.Get(PlayerInfo.Param.Coins));
             Assert.Equal(string.Format(Localizator.s("success_buy"), Localizator.s("planewarriors.booster_pack")), scene.popup.text.text);
             scene.Tap("popup_ok");
@@ -99,15 +99,15 @@ public class StoreAdsNotificationTests : GameTest
     {
         UnityAdvertisments ads = UnityAdvertisments.instance;
         Assert.True(ads.isReady());
-        string paid = null;
-        string output = Capture(() => ads.PlayVideoAd("planewarriors.watch_ad", item => paid = item));
-        Assert.Equal("planewarriors.watch_ad", paid);
+        string output = Capture(() => scene.Tap("buy_coins", "planewarriors.watch_ad"));
+        Assert.Equal(200, PlayerInfo.Get(PlayerInfo.Param.Coins));
+        Assert.Equal(string.Format(Localizator.s("success_buy"), Localizator.s("planewarriors.watch_ad")), scene.popup.text.text);
         Assert.Contains("[ads] Show rewardedVideo", output);
 
         ads.SetEnabledAd(false);
         Assert.True(ads.isReady());
-        output = Capture(() => ads.PlayVideoAd("free", item => paid = item));
-        Assert.Equal("free", paid);
+        output = Capture(() => scene.Tap("buy_coins", "planewarriors.watch_ad"));
+        Assert.Equal(400, PlayerInfo.Get(PlayerInfo.Param.Coins));
         Assert.DoesNotContain("[ads]", output);
     }
 
