@@ -249,7 +249,7 @@ public abstract class IPlaneInput : MultiplayerObject
     {
         if (planeController.body != null)
         {
-            planeController.gameObject.SetActive(false);
+            planeController.body.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 1);
         } 
     }
 

@@ -35,10 +35,10 @@ class LocalNotification
     }
     public static void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, NotificationExecuteMode executeMode = NotificationExecuteMode.Inexact)
     {
-        AndroidJavaClass jc = new AndroidJavaClass(fullClassName);
         // Delay is sent in milliseconds; the colour is packed as 0xRRGGBB, e.g. white gives
         // 16777215. The message is passed twice.
-        jc.CallStatic("SetNotification", id, delay * 1000, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, (bgColor.r * 65536) + (bgColor.g * 256) + bgColor.b, (int)executeMode, mainActivityClassName); // вызываем метод для передачи данных из Unity в Android и задаем их
+        using (AndroidJavaClass jc = new AndroidJavaClass(fullClassName))
+            jc.CallStatic("SetNotification", id, delay * 1000, title, message, message, sound ? 1 : 0, vibrate ? 1 : 0, lights ? 1 : 0, (bgColor.r * 65536) + (bgColor.g * 256) + bgColor.b, (int)executeMode, mainActivityClassName); // вызываем метод для передачи данных из Unity в Android и задаем их
         Debug.Log("send notification " + id);
     }
 
@@ -47,8 +47,8 @@ class LocalNotification
     /// </summary>
     public static void CancelAllNotifications()
     {
-        AndroidJavaClass jc = new AndroidJavaClass(fullClassName);
-        if (jc != null) jc.CallStatic("CancelAll");
+        using (AndroidJavaClass jc = new AndroidJavaClass(fullClassName))
+            if (jc != null) jc.CallStatic("CancelAll");
         Debug.Log("Cancel all");
     }
 }

@@ -150,7 +150,7 @@ public class MatchStat:MonoBehaviour
         list.sizeDelta = new Vector2(list.sizeDelta.x, m_IsExpanded ? players.Count * sizeY : sizeY);
 
         List<GameObject> children = new List<GameObject>();
-        foreach (Transform child in list.transform) children.Add(child.gameObject);
+        foreach (Transform child in list.transform) if (child.gameObject != itemTemplate) children.Add(child.gameObject);
         // Children are copied into a list first because Destroy runs at end of frame and
         // enumerating the transform while removing is avoided.
         children.ForEach(child => Destroy(child));

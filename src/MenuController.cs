@@ -42,13 +42,18 @@ public class MenuController : MonoBehaviour
         // stored as the previous entry unless they match.
         GoToScreen(firstScreen.GetType());
         
-        // Unsubscribing before subscribing keeps a single handler if Start runs again on a
-        // recreated object.
+        // Unsubscribing before subscribing keeps a single handler if Start runs again; a destroyed
+        // menu removes its own in OnDestroy.
         MessageBus.OnParamChanged -= OnParamChangedValue;
         MessageBus.OnParamChanged += OnParamChangedValue;
 
         // Play Games activation is delayed by five seconds after startup.
         Invoke("ActivateGPGS", 5);
+    }
+
+    void OnDestroy()
+    {
+        MessageBus.OnParamChanged -= OnParamChangedValue;
     }
 
     void ActivateGPGS()

@@ -153,7 +153,7 @@ public class Missions
             this.B = B;
 			missionCnt++;
 			id = missionCnt;
-			this.timeActivated = 0;
+			this.timeActivated = PlayerPrefs.GetInt("mission_current_" + title + "_time", 0);
 		}
 
 		static public MissionInfo Create(string title, int reward, float A, float B)
@@ -249,11 +249,13 @@ public class Missions
 	}
 
 	/// <summary>
-	/// With every mission completed the array is empty and the index throws.
+	/// With every mission completed there is none to give, and the answer is null.
 	/// </summary>
 	public static MissionInfo GetRandomMission()
 	{
 		MissionInfo[] allMissions = GetNotCompleted();
+		if (allMissions.Length == 0)
+			return null;
 		int rndMission = Random.Range(0, allMissions.Length);
 		return allMissions[rndMission];
 	}

@@ -402,6 +402,7 @@ public class NetworkGameController : IGameController
         RemoveObjects();
         if (startTimeout != null)
             StopCoroutine(startTimeout);
+        StopAllCoroutines();
         WANetworkManager.instance.LeaveRoom();
         state = GameStates.init;
         onStopped();

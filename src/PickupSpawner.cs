@@ -7,7 +7,7 @@ public class PickupSpawner : MonoBehaviour {
 	[SerializeField] private float m_DelayMax = 5.0f;
 
 	public string[] templates;
-	private int framesToSpawn;
+	private int framesToSpawn = -1;
 
 	static PickupSpawner m_Instance = null;
 	public static PickupSpawner instance

@@ -48,10 +48,8 @@ public class PlaneBuilder
         ShopItemDescription info = ShopItemsController.instance.GetItemById(itemId);
         if (info != null)
         {
-            // Health takes the maximum across calls and never lowers. Switching from a stronger
-            // body to a weaker one keeps the higher health on the same builder.
             if (info.health > 0)
-                health = Mathf.Max(health, info.health);
+                health = info.health;
         }
     }
     void UpdateSpeedBy(string itemId)

@@ -167,7 +167,7 @@ public class PlaneController : MonoBehaviour
 
         // While the map is preparing, only the local player's own plane is visible. Others appear
         // later through SetVisible.
-        if (MapController.instance.isPrepairing)
+        if (map != null && map.isPrepairing)
         {
             planeVisual.SetVisible(planeInput.isMine && !isBot);
         } else
@@ -187,6 +187,7 @@ public class PlaneController : MonoBehaviour
         {
             m_Effect = GameObject.Instantiate(Resources.Load<GameObject>("SpawnEffect"));
         }
+        m_Effect.SetActive(true);
         m_Effect.transform.position = transform.position;
         m_Effect.GetComponent<ParticleSystem>().Play();
 

@@ -72,6 +72,7 @@ public class PlaneVisual : MonoBehaviour
             sprites[i].enabled = isVisible;
         }
         // The lock marker is hidden and shown together with the plane.
-        targetLock.GetComponent<SpriteRenderer>().enabled = isVisible;
+        if (targetLock != null)
+            targetLock.GetComponent<SpriteRenderer>().enabled = isVisible;
     }
 }

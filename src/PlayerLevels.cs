@@ -18,8 +18,8 @@ public class PlayerLevels {
 		private static int levelCnt = 0;
 
 		/// <summary>
-		/// Level numbers come from a static counter, so table rows get 1, 2, 3... but every
-		/// generated level also bumps the counter.
+		/// Level numbers come from a static counter, so table rows get 1, 2, 3...; a generated
+		/// level gets its own number from its caller.
 		/// </summary>
 		private LevelInfo(string title, long exp, int money, string item) {
 			this.exp = exp;
@@ -71,12 +71,12 @@ public class PlayerLevels {
 				// Tab-separated rows; column 3 is the exp threshold, and rows whose column 3 isn't
 				// an integer (such as a header) are skipped.
 				if (wordsLine.Length > 3 && int.TryParse (wordsLine [3], out exp)) {
-					// Rows with more than five columns carry an item id in column 6 and no coins;
-					// shorter rows take coins from column 4.
-					if (wordsLine.Length > 5) {
+					// Rows with more than six columns carry an item id in column 6 and no coins;
+					// shorter rows take coins from column 4, or none when it is missing.
+					if (wordsLine.Length > 6) {
 						list.Add (LevelInfo.Create (wordsLine[1].Trim(), exp, 0, wordsLine [6]));
 					} else {
-						list.Add (LevelInfo.Create (wordsLine[1].Trim(), exp, int.Parse (wordsLine [4]), null));
+						list.Add (LevelInfo.Create (wordsLine[1].Trim(), exp, wordsLine.Length > 4 ? int.Parse (wordsLine [4]) : 0, null));
 					}
 
 				}
@@ -107,7 +107,9 @@ public class PlayerLevels {
 				inc += Constants.LEVEL_INCREMENT_EXP;
 				curExp += inc;
 				if (levelCnt == id) {
-					return LevelInfo.Create (lastLevel.title + " " + exCnt, curExp + lastLevel.exp - inc, 3800, null);
+					LevelInfo ret = LevelInfo.Create (lastLevel.title + " " + exCnt, curExp + lastLevel.exp - inc, 3800, null);
+					ret.level = list.Count + exCnt;
+					return ret;
 				}
 				levelCnt++;
 				exCnt++;

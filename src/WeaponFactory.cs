@@ -104,9 +104,6 @@ public class WeaponFactory : MonoBehaviour
 		}
 		CreateBullet((BulletController newBullet) => {
 			newBullet.Shot(from, direction, teamId, owner);
-			// CreateBullet has already added this bullet, so this line puts it in the list a
-			// second time.
-			bullets.Add(newBullet);
 		});
 	}
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AndroidJavaClass
+    public class AndroidJavaClass : System.IDisposable
     {
         public static string lastCall;
 
@@ -19,6 +19,11 @@ namespace UnityEngine
         {
             lastCall = m_ClassName + "." + methodName + "(" + string.Join(", ", args.Select(a => a == null ? "null" : a.ToString())) + ")";
             Debug.Log("[android] " + lastCall);
+        }
+
+        // No native reference is held here.
+        public void Dispose()
+        {
         }
     }
 }

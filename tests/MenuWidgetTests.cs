@@ -170,6 +170,14 @@ public class MenuWidgetTests : GameTest
         scene.Tap("match_expand");
         PlayerLoop.Run(0.02f);
         Assert.Equal(4, list.childCount);
+        // A template kept under the list stays hidden and is not cleared with the rows.
+        scene.matchStat.itemTemplate.transform.SetParent(list);
+        scene.Tap("match_expand");
+        PlayerLoop.Run(0.02f);
+        scene.Tap("match_expand");
+        PlayerLoop.Run(0.02f);
+        Assert.Equal(5, list.childCount);
+        Assert.False(scene.matchStat.itemTemplate.activeSelf);
 
         scene.gameScreen.StopGame(true);
         PlayerLoop.Run(0.1f);

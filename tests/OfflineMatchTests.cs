@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Dordevel.Multiplayer;
 using UnityEngine;
 using Xunit;
@@ -122,6 +123,14 @@ public class OfflineMatchTests : GameTest
         Assert.Equal(max, bot.health);
         Assert.True(bot.tail.GetComponent<PolygonCollider2D>().enabled);
         Assert.Equal(bot.transform, bot.tail.transform.parent);
+
+        // Its spawn effect shows for two seconds on every respawn.
+        GameObject effect = (GameObject)typeof(PlaneController).GetField("m_Effect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bot);
+        Assert.True(effect.activeSelf);
+        PlayerLoop.Run(2.5f);
+        Assert.False(effect.activeSelf);
+        GameControllerChooser.instance.Respawn(bot);
+        Assert.True(PlayerLoop.RunUntil(() => effect.activeSelf, 5));
     }
 
     [Fact]

@@ -127,6 +127,32 @@ public class OnlineRulesTests : GameTest, IClassFixture<GameTest.RoomServer>
         answer.AddField("clientId", "other");
         Receive(answer);
         Assert.True(PlayerLoop.RunUntil(() => WASynchronizer.instance.isSynced, 2));
+
+        // Commands of a room that was left are dropped with it.
+        Receive(SetMapAt(0, syncer.LockStepTime + 50));
+        WANetworkManager.instance.LeaveRoom();
+        PlayerLoop.Run(1f);
+        Assert.Equal(1, MapController.instance.GetCurrentMapId());
+    }
+
+    [Fact]
+    public void AnAbsentOwnersPlaneDimsUntilItsBackAndAStopDuringTheCountdownStartsNoPlay()
+    {
+        JoinARoom();
+        WANetworkManager.instance.StartGameInRoom();
+        Assert.True(PlayerLoop.RunUntil(() => Player != null, 4));
+        Assert.Equal(NetworkGameController.GameStates.pendingPlaying, NetworkGameController.instance.state);
+        SpriteRenderer body = Player.body.GetComponent<SpriteRenderer>();
+        WAObjectsManager.instance.OnOwnerDisconnected(Me);
+        Assert.Equal(0.5f, body.color.a);
+        WAObjectsManager.instance.OnOwnerConnected(Me);
+        Assert.True(Player.gameObject.activeSelf);
+        Assert.Equal(1f, body.color.a);
+
+        scene.gameScreen.StopGame(true);
+        PlayerLoop.Run(5f);
+        Assert.Equal(NetworkGameController.GameStates.init, NetworkGameController.instance.state);
+        Assert.Equal(0, Count(MessageBus.Params.missionComplete));
     }
 
     [Fact]

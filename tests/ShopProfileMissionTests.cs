@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -57,6 +58,10 @@ public class ShopProfileMissionTests : GameTest
         Assert.Equal(100, Player.health);
         Assert.True(Shop.GetItemById("body_01").IsBuyed() && Shop.GetItemById("body_01").IsEquipped());
         Assert.False(Shop.GetItemById("tail_02").IsBuyed());
+
+        // A saved body weaker than the default one flies with its own health.
+        Shop.GetItemById("body_02").health = 50;
+        Assert.Equal(50, PlaneBuilder.CreateFromStringData("body_02").health);
     }
 
     [Fact]
@@ -103,6 +108,7 @@ public class ShopProfileMissionTests : GameTest
         Assert.Equal(12200, PlayerLevels.GetNextLevel(9000).exp);
         Assert.Equal(10, PlayerLevels.GetNextLevel(12200).level);
         Assert.Equal(15600, PlayerLevels.GetLevelById(9).exp);
+        Assert.Equal(new[] { 10, 10 }, new[] { PlayerLevels.GetLevelById(9).level, PlayerLevels.GetLevelById(9).level });
 
         // Reaching Cadet pays 100 coins, reaching Wingman (past Pilot) gives body_02.
         PlayerInfo.Add(P.Experience, 300);
@@ -110,6 +116,23 @@ public class ShopProfileMissionTests : GameTest
         Assert.Equal(100, PlayerInfo.Get(P.Coins));
         Assert.Equal("100", scene.menuScreen.coins.text);
         Assert.True(Shop.GetItemById("body_02").IsBuyed());
+
+        // A row whose trailing coins or item id were trimmed away is a level with no reward.
+        string file = Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "playerLevels.txt");
+        string table = File.ReadAllText(file);
+        List<PlayerLevels.LevelInfo> levels = PlayerLevels.list;
+        try
+        {
+            File.WriteAllText(file, "level\ttitle\tnote\texp\tcoins\treward\titem\n1\tRookie\t\t0\n2\tCadet\t\t300\t0\titem\n");
+            PlayerLevels.list = new List<PlayerLevels.LevelInfo>();
+            PlayerLevels.ParseData();
+            Assert.Equal(new[] { "Rookie0", "Cadet0" }, PlayerLevels.list.Select(l => l.title + l.money + l.item));
+        }
+        finally
+        {
+            File.WriteAllText(file, table);
+            PlayerLevels.list = levels;
+        }
     }
 
     [Fact]
@@ -128,6 +151,9 @@ public class ShopProfileMissionTests : GameTest
         PlayerLoop.Run(0.1f);
         Assert.Equal("321", scene.menuScreen.coins.text);
         Assert.Equal(current.OrderBy(m => m.id), Missions.GetCurrent().OrderBy(m => m.id));
+        // Only the new scene's menu pays the Cadet reward.
+        PlayerInfo.Add(P.Experience, 300);
+        Assert.Equal(421, PlayerInfo.Get(P.Coins));
     }
 
     [Fact]
@@ -198,6 +224,6 @@ public class ShopProfileMissionTests : GameTest
         Assert.False(Missions.GetRandomMission().IsCompleted());
         Missions.SetCompleted(current[1].title, true);
         Missions.SetCompleted(current[2].title, true);
-        Assert.Throws<IndexOutOfRangeException>(() => Missions.GetRandomMission());
+        Assert.Null(Missions.GetRandomMission());
     }
 }

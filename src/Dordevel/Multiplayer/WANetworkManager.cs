@@ -311,9 +311,10 @@ namespace Dordevel.Multiplayer
             {
                 Utils.Log("Exit from room: " + roomId);
                 // The local player's objects are released before leaving. Lockstep stops so
-                // nothing more gets scheduled.
+                // nothing more gets scheduled, and the room's pending commands are dropped.
                 WAObjectsManager.instance.OnOwnerDisconnected(userId);
                 m_LockStepSyncer.StopSync();
+                commands.Clear();
                 m_SocketIOComponent.Emit("leave", (JSONObject e) =>
                 {
                     if (OnLeavedFromRoom != null)
