@@ -20,8 +20,8 @@ public class MatchInfo
 	public MatchInfo Default()
 	{
 		connectionType = ConnectionType.Offline;
-		maxPlayers = 2;
-		minPlayers = 2;
+		maxPlayers = Constants.MAX_PLAYERS;
+		minPlayers = Constants.MIN_PLAYERS;
 		levelId = 0;
 		return this;
 	}

@@ -197,13 +197,12 @@ public class Missions
 		for (int i = 0; i < list.Count; ++i)
 			if (list[i].IsCurrent() && !list[i].IsCompleted())
 				result.Add(list[i]);
-		// The literal 3 matches Constants.CURRENT_MISSIONS_COUNT but does not reference it.
-		if (result.Count < 3) { //Если не хватает выполняемых заданий для выборки, то добавляем рандомных
+		if (result.Count < Constants.CURRENT_MISSIONS_COUNT) { //Если не хватает выполняемых заданий для выборки, то добавляем рандомных
 			List<MissionInfo> randomArr = new List<MissionInfo>();
 			for (int i = 0; i < list.Count; ++i)
 				if (!list[i].IsCurrent() && !list[i].IsCompleted())
 					randomArr.Add(list[i]);
-			while (result.Count < 3 && randomArr.Count > 0) {
+			while (result.Count < Constants.CURRENT_MISSIONS_COUNT && randomArr.Count > 0) {
 				int rnd = Random.Range(0, randomArr.Count);
 				result.Add(randomArr[rnd]);
 				randomArr[rnd].SetCurrent(true);
@@ -225,7 +224,7 @@ public class Missions
 			if (list[i].IsCurrent() && !list[i].IsCompleted())
 				result.Add(list[i]);
 		MissionInfo Result = null;
-		if (result.Count < 3) { //Если не хватает выполняемых заданий для выборки, то добавляем рандомных
+		if (result.Count < Constants.CURRENT_MISSIONS_COUNT) { //Если не хватает выполняемых заданий для выборки, то добавляем рандомных
 			List<MissionInfo> randomArr = new List<MissionInfo>();
 			for (int i = 0; i < list.Count; ++i)
 				if (!list[i].IsCurrent() && !list[i].IsCompleted())
@@ -289,8 +288,7 @@ public class Missions
 				SoundManager.Play("missionComplete", false, true);
 				if (!isSkipped)
 				{
-					// The experience grant uses the MONEY_MISSION constant; both are 100.
-					PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.MONEY_MISSION);
+					PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_MISSION);
 					PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_MISSION);
 					MessageBus.Send(MessageBus.Params.missionComplete, target.title);
 				}

@@ -316,7 +316,7 @@ public class NetworkGameController : IGameController
         if (startTimeout != null)
             StopCoroutine(startTimeout);
         // The matchmaking timeout restarts on each StartGame so only one timer runs.
-        startTimeout = StartCoroutine(StartTimeoutCoroutine(60));
+        startTimeout = StartCoroutine(StartTimeoutCoroutine(Constants.MULTIPLAYER_TIMEOUT));
 
         if (WANetworkManager.instance.isConnected)
         {
@@ -394,7 +394,7 @@ public class NetworkGameController : IGameController
 
     void MissionShow()
     {
-        Missions.SetCompleted("mission_online_map_" + MapController.instance.GetCurrentMapId());
+        Missions.SetCompleted(Constants.MISSION_ONLINE_MAP_ + MapController.instance.GetCurrentMapId());
     }
 
     public override void StopGame(System.Action onStopped)

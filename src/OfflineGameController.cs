@@ -43,7 +43,7 @@ public class OfflineGameController : IGameController
         {
             // A simulated online match uses one weaker bot, difficulty 0.4, in place of three
             // standard bots.
-            PlaneFactory.CreatePlane(1, "z_0", true, PlaneBuilder.Random(), plane => { ((BotPlaneInput)plane.planeInput).difficulty = 0.4f; });
+            PlaneFactory.CreatePlane(1, "z_0", true, PlaneBuilder.Random(), plane => { ((BotPlaneInput)plane.planeInput).difficulty = Constants.MULTIPLAYER_BOT_DIFFICULTY; });
         }
 
         CameraController.instance.ForceMove();
@@ -118,7 +118,7 @@ public class OfflineGameController : IGameController
 
     void MissionShow()
     {
-        Missions.SetCompleted("mission_offline_map_" + MapController.instance.GetCurrentMapId());
+        Missions.SetCompleted(Constants.MISSION_OFFLINE_MAP_ + MapController.instance.GetCurrentMapId());
     }
 
     public override void StopGame(System.Action onStopped)

@@ -43,7 +43,7 @@ public class PickupController : MultiplayerObject
                 {
                     ScreenText.Show(Localizator.s("pickup_" + type.ToString()), Color.white, GameControllerChooser.instance.gameController.playerPlane.transform.position + Vector3.up);
 
-                    PlayerInfo.Add(PlayerInfo.Param.Experience, 10);
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_PICKUP_GOT);
                     MessageBus.Send(MessageBus.Params.pickup, type.ToString());
                     SoundManager.Play("pickup");
                 }

@@ -47,13 +47,13 @@ public class PilotController : MonoBehaviour
             {
                 if (!GameControllerChooser.instance.isOfflineMode)
                 {
-                    PlayerInfo.Add(PlayerInfo.Param.Experience, 10);
-                    PlayerInfo.Add(PlayerInfo.Param.Coins, 25);
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_NETWORK_KILL);
+                    PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_NETWORK_KILL);
                 }
                 else
                 {
-                    PlayerInfo.Add(PlayerInfo.Param.Experience, 70);
-                    PlayerInfo.Add(PlayerInfo.Param.Coins, 15);
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_OFFLINE_KILL);
+                    PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_OFFLINE_KILL);
                     MessageBus.Send(MessageBus.Params.kill, isExtraWeapon);
                 }
             }

@@ -71,7 +71,7 @@ public class PlanePartController : MonoBehaviour
                 bool partIsDestroyed = SetPartHealth(partHealth - damage, point);
                 if (partIsDestroyed && Dordevel.Multiplayer.WANetworkManager.instance.userId == owner)
                 {
-                    PlayerInfo.Add(PlayerInfo.Param.Experience, 5);
+                    PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_PART_DESTROYED);
                     MessageBus.Send(MessageBus.Params.partDestroyed, 0);
                     SoundManager.Play("explosion1");
                 }
@@ -84,11 +84,11 @@ public class PlanePartController : MonoBehaviour
                 {
                     // The kill times are static, so they are shared by every part. A kill less
                     // than 3 s after the kill before last counts as a triple kill.
-                    if(lastKill2 > Time.time - 3f)
+                    if(lastKill2 > Time.time - Constants.DOUBLE_KILL_DELAY)
                     {
                         ScreenText.Show(Localizator.s("triple_kill"), Color.yellow, GameControllerChooser.instance.gameController.playerPlane.transform.position + Vector3.up);
                     }
-                    else if(lastKill1 > Time.time - 3f)
+                    else if(lastKill1 > Time.time - Constants.DOUBLE_KILL_DELAY)
                     {
                         ScreenText.Show(Localizator.s("double_kill"), Color.yellow, GameControllerChooser.instance.gameController.playerPlane.transform.position + Vector3.up);
                     }
@@ -102,13 +102,13 @@ public class PlanePartController : MonoBehaviour
                     lastKill1 = Time.time;
                     if(!GameControllerChooser.instance.isOfflineMode)
                     {
-                        PlayerInfo.Add(PlayerInfo.Param.Experience, 10);
-                        PlayerInfo.Add(PlayerInfo.Param.Coins, 25);
+                        PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_NETWORK_KILL);
+                        PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_NETWORK_KILL);
                     }
                     else
                     {
-                        PlayerInfo.Add(PlayerInfo.Param.Experience, 70);
-                        PlayerInfo.Add(PlayerInfo.Param.Coins, 15);
+                        PlayerInfo.Add(PlayerInfo.Param.Experience, Constants.EXPERIENCE_OFFLINE_KILL);
+                        PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_OFFLINE_KILL);
                         MessageBus.Send(MessageBus.Params.kill, isExtraWeapon);
                     }
                 }
@@ -116,7 +116,7 @@ public class PlanePartController : MonoBehaviour
             else if (Dordevel.Multiplayer.WANetworkManager.instance.userId == owner)
             {
                 // Hitting a plane that is already dead still pays the local shooter 10 coins.
-                PlayerInfo.Add(PlayerInfo.Param.Coins, 10);
+                PlayerInfo.Add(PlayerInfo.Param.Coins, Constants.MONEY_DEAD_HIT);
                 MessageBus.Send(MessageBus.Params.deadHit, transform.position);
             }
             return true;

@@ -26,9 +26,9 @@ public class PlaneVisual : MonoBehaviour
         {
             // Team 0 draws on the PlayerPlane layer. Every other team draws on EnemyPlane.
             if(planeController.teamId == 0)
-                sprites[i].sortingLayerName = "PlayerPlane";
+                sprites[i].sortingLayerName = Constants.SORTING_LAYER_PLAYER;
             else
-                sprites[i].sortingLayerName = "EnemyPlane";
+                sprites[i].sortingLayerName = Constants.SORTING_LAYER_ENEMY;
         }
     }
     /// <summary>

@@ -58,7 +58,7 @@ namespace Dordevel.Advertisement
             {
                 if (UnityEngine.Advertisements.Advertisement.isSupported)
                 {
-                    UnityEngine.Advertisements.Advertisement.Initialize("YOUR_UNITY_ADS_GAME_ID", testMode);
+                    UnityEngine.Advertisements.Advertisement.Initialize(Constants.UNITY_ADS_KEY, testMode);
                     UnityEngine.Advertisements.Advertisement.debugLevel = UnityEngine.Advertisements.Advertisement.DebugLevel.Info;
                 } else
                 {

@@ -104,7 +104,7 @@ namespace Dordevel.Multiplayer
         private Coroutine sendStartCoroutine = null;
 
 		public void Awake () {
-            gameId = "PlaneWarriors1.31";
+            gameId = Constants.GAME_ID;
             Reset ();
 		}
 
@@ -294,7 +294,7 @@ namespace Dordevel.Multiplayer
                 Utils.Log("Connecting to random room");
                 JSONObject data = new JSONObject();
                 // Random matchmaking asks for rooms of at most two players.
-                data.AddField("max_players", 2);
+                data.AddField("max_players", Constants.MAX_PLAYERS);
                 m_SocketIOComponent.Emit("find_room", data, OnRoomJoined);
             }
             else {
