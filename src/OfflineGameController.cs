@@ -78,7 +78,7 @@ public class OfflineGameController : IGameController
             // Fake stats derived from rating: rating 200 allows wins below 40; with wins 30 games
             // are 30 + 200 - 150 = 80, always at least wins.
             int wins = Random.Range(0, (int)(rating / 5f));
-            int games = (int)(wins + rating - wins * 5);
+            int games = wins + rating - wins * 5;
             if (plane != null)
             {
                 GameScreenController.instance.enemyInfo.SetUserData(plane.planeInput.nickname, rating.ToString(), wins + "/" + games);

@@ -146,7 +146,7 @@ public class PickupController : MultiplayerObject
         if (!effectStarted)
         {
             effectStarted = true;
-            effect = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("PickUpEffect"));
+            effect = GameObject.Instantiate(Resources.Load<GameObject>("PickUpEffect"));
             effect.transform.position = transform.position;
             effect.GetComponent<ParticleSystem>().Play();
             // The effect object lives for 2 seconds.

@@ -84,7 +84,7 @@ public class PlayerInfo
 			var newLevel = PlayerLevels.GetLevel((long)value).level;
 			var prevLevel = PlayerLevels.GetLevel((long)prev).level;
 			if (prevLevel != newLevel) {
-				MessageBus.Send(MessageBus.Params.levelUp, (object)newLevel);
+				MessageBus.Send(MessageBus.Params.levelUp, newLevel);
 			}
 		}
 		OnParamChanged(k, value);

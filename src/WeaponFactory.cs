@@ -53,7 +53,7 @@ public class WeaponFactory : MonoBehaviour
 	/// </summary>
 	void CreateBullet(System.Action<BulletController> onCreate = null)
 	{
-		GameObject newObject = Instantiate(Resources.Load<GameObject>("Bullet")) as GameObject;
+		GameObject newObject = Instantiate(Resources.Load<GameObject>("Bullet"));
 		bullets.Add(newObject.GetComponent<BulletController>());
 		newObject.transform.SetParent(transform);
 		if (onCreate != null)
@@ -62,7 +62,7 @@ public class WeaponFactory : MonoBehaviour
 
 	void CreateRocket(System.Action<BulletController> onCreate = null)
 	{
-		GameObject newObject = Instantiate(Resources.Load<GameObject>("Rocket")) as GameObject;
+		GameObject newObject = Instantiate(Resources.Load<GameObject>("Rocket"));
 		rockets.Add(newObject.GetComponent<BulletController>());
 		newObject.transform.SetParent(transform);
 		if (onCreate != null)
@@ -71,7 +71,7 @@ public class WeaponFactory : MonoBehaviour
 
 	void CreateAutoRocket(System.Action<BulletController> onCreate = null)
 	{
-		GameObject newObject = Instantiate(Resources.Load<GameObject>("AutoRocket")) as GameObject;
+		GameObject newObject = Instantiate(Resources.Load<GameObject>("AutoRocket"));
 		autoRockets.Add(newObject.GetComponent<BulletController>());
 		newObject.transform.SetParent(transform);
 		if (onCreate != null)
@@ -80,7 +80,7 @@ public class WeaponFactory : MonoBehaviour
 
 	void CreateLaser(System.Action<BulletController> onCreate = null)
 	{
-		GameObject newObject = Instantiate(Resources.Load<GameObject>("Laser")) as GameObject;
+		GameObject newObject = Instantiate(Resources.Load<GameObject>("Laser"));
 		lasers.Add(newObject.GetComponent<BulletController>());
 		newObject.transform.SetParent(transform);
 		if (onCreate != null)

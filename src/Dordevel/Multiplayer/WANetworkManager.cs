@@ -227,7 +227,7 @@ namespace Dordevel.Multiplayer
                     // time, or CommandDelay units if that is larger. Every receiver applies it at
                     // that same moment. With LockStepTime 1000 and CommandDelay 25, the stamp is
                     // 1040.
-                    data.AddField("atLockstep", (int)(m_LockStepSyncer.LockStepTime + Mathf.Max(40f, (float)m_LockStepSyncer.CommandDelay)));
+                    data.AddField("atLockstep", (int)(m_LockStepSyncer.LockStepTime + Mathf.Max(40f, m_LockStepSyncer.CommandDelay)));
                 }
                 packet.AddField("data", data);
             }

@@ -109,7 +109,7 @@ namespace Dordevel.Multiplayer
                 Utils.LogError("No prefab " + prefab + " for object " + id);
                 return;
             }
-            GameObject go = (GameObject)Object.Instantiate(template);
+            GameObject go = Object.Instantiate(template);
             MultiplayerObject obj = go.GetComponent<MultiplayerObject>();
             obj.id = id;
             obj.owner = owner;
