@@ -37,7 +37,7 @@ public class PlanePartController : MonoBehaviour
         GetComponent<PolygonCollider2D>().enabled = true;
         PlanePartFalling planePart = gameObject.transform.GetOrAddComponent<PlanePartFalling>();
         // Stops a fall left over from an earlier life so a reused part stays in place.
-        GetComponent<PlanePartFalling>().Reset();
+        planePart.Reset();
         if (m_PlaneController == null)
             m_PlaneController = transform.parent.GetComponentInParent<PlaneController>();
         m_Health = m_PlaneController.health;

@@ -77,13 +77,12 @@ namespace Dordevel.Multiplayer
             return result;
         }
 
-        public int GetSyncedPlayersCount()
+        public int GetNotSyncedPlayersCount()
         {
             int result = 0;
             for (int i = 0; i < players.Count; i++)
             {
-                // This counts players whose version differs from the current sync counter. That is
-                // the number not yet synced, despite the method's name.
+                // Players whose version differs from the current sync counter are not yet synced.
                 if (players[i].syncVersion != WASynchronizer.instance.syncCounter)
                 {
                     result++;

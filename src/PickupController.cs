@@ -90,10 +90,10 @@ public class PickupController : MultiplayerObject
     {
         if (json != null)
         {
-            var pos = json.GetField("x").f;
-            var val = json.GetField("y").f;
+            var x = json.GetField("x").f;
+            var y = json.GetField("y").f;
             // Z is always 0 because sync carries only x and y.
-            transform.position = new Vector3(pos, val, 0);
+            transform.position = new Vector3(x, y, 0);
         }
     }
 
@@ -101,9 +101,9 @@ public class PickupController : MultiplayerObject
     {
         if (json != null)
         {
-            var pos = json.GetField("x").f;
-            var val = json.GetField("y").f;
-            transform.position = new Vector3(pos, val, 0);
+            var x = json.GetField("x").f;
+            var y = json.GetField("y").f;
+            transform.position = new Vector3(x, y, 0);
         }
     }
 
