@@ -89,9 +89,9 @@ public class PlaneController : MonoBehaviour
         planeInput = gameObject.GetComponent<IPlaneInput>();
         var map = MapController.instance;
         Vector3 pos = Vector3.zero;
-        if (map != null && MapController.instance.GetCurrentMap() != null)
+        if (map != null && map.GetCurrentMap() != null)
         {
-            MapInfo mapInfo = MapController.instance.GetCurrentMap();
+            MapInfo mapInfo = map.GetCurrentMap();
             pos = mapInfo.GetSpawnPosition(m_SpawnPos);
             pos = new Vector3(pos.x, pos.y, 0);
             planeInput.SetMapBounds(mapInfo.bounds);
